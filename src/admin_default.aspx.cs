@@ -1,0 +1,28 @@
+using System;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Web.UI.HtmlControls;
+
+public partial class admin_admin_default : System.Web.UI.Page
+{
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        if (!Page.IsPostBack)
+        {
+            if (Request.Cookies["adminuser"] == null)
+            {
+                Jscript.Url("/tomessage.aspx?act=islogin");
+            }
+            else
+            {
+                if (Request.Cookies["adminuser"].Values["adminlevel"] == "系统管理员")
+                {
+                    Jscript.Url("/tomessage.aspx?act=noauth");
+                }
+            }
+        }
+    }
+}
