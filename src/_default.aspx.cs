@@ -11,6 +11,7 @@ using System.Text.RegularExpressions;
 
 public partial class _default : System.Web.UI.Page
 {
+    protected Repeater Repeater1;
     private Conn conn1 = new Conn();
     protected int _blogid, _blogtypeid, _bloghot, _blogreplysum;
     protected string _blogtitle, _bloginfo, _blogtypename, _bloguser, _blogtime, _fenye, _newblog;

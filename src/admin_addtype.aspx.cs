@@ -9,6 +9,8 @@ using System.Data.SqlClient;
 
 public partial class admin_admin_addtype : System.Web.UI.Page
 {
+    protected Repeater Repeater1;
+    protected HtmlInputText typename;
     private Conn conn1 = new Conn();
 
     protected void Page_Load(object sender, EventArgs e)

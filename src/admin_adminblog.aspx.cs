@@ -11,6 +11,7 @@ using System.IO;
 
 public partial class admin_admin_adminblog : System.Web.UI.Page
 {
+    protected Repeater Repeater1;
     private Conn conn1 = new Conn();
     protected string _blogtitle, _blogtypename, _bloguser, _bloguptype, _blogtime, _blogor, _fenye;
     protected int _blogid, _blogtypeid, _bloghot, _blogreplysum;

@@ -6,7 +6,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 
-public partial class admin_admin_default : System.Web.UI.Page
+public partial class admin_default : System.Web.UI.Page
 {
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -14,13 +14,13 @@ public partial class admin_admin_default : System.Web.UI.Page
         {
             if (Request.Cookies["adminuser"] == null)
             {
-                Jscript.Url("/tomessage.aspx?act=islogin");
+                Jscript.Url("../message.aspx?mess=nologin");
             }
             else
             {
                 if (Request.Cookies["adminuser"].Values["adminlevel"] == "系统管理员")
                 {
-                    Jscript.Url("/tomessage.aspx?act=noauth");
+                    Jscript.Url("../message.aspx?mess=noroles");
                 }
             }
         }

@@ -10,6 +10,13 @@ using System.Xml;
 
 public partial class admin_admin_editconfig : System.Web.UI.Page
 {
+    protected HtmlInputText website;
+    protected HtmlInputText cleanword;
+    protected HtmlInputText uptype;
+    protected HtmlInputText upsize;
+    protected HtmlInputText pagecount;
+    protected HtmlInputText yanblog;
+    protected HtmlInputSubmit Submit1;
     protected void Page_Load(object sender, EventArgs e)
     {
         if (!Page.IsPostBack)

@@ -9,6 +9,9 @@ using System.IO;
 
 public partial class admin_admin_editthem : System.Web.UI.Page
 {
+    protected HtmlTextArea TextArea1;
+    protected HtmlTextArea TextArea2;
+    protected HtmlTextArea TextArea3;
     protected void Page_Load(object sender, EventArgs e)
     {
         if (!Page.IsPostBack)

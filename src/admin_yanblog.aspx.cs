@@ -10,6 +10,8 @@ using System.Data.SqlClient;
 
 public partial class admin_admin_yanblog : System.Web.UI.Page
 {
+    protected Repeater Repeater1;
+    protected HtmlInputSubmit Submit2;
     private Conn conn1 = new Conn();
     protected string _blogtitle, _blogtypename, _bloguser, _bloguptype, _blogtime, _blogor, _fenye;
     protected int _blogid, _blogtypeid, _bloghot, _blogreplysum;

@@ -11,6 +11,8 @@ using System.IO;
 
 public partial class ascx_menu : System.Web.UI.UserControl
 {
+    protected Repeater Repeater1;
+    protected Repeater Repeater2;
     private Conn conn1 = new Conn();
     protected string _blogtitle, _replyinfo, _link;
     protected int _blogid, _replyblogid;

@@ -10,6 +10,8 @@ using System.Text.RegularExpressions;
 
 public partial class ascx_menu1 : System.Web.UI.UserControl
 {
+    protected Repeater Repeater1;
+    protected Repeater Repeater2;
     private Conn conn1 = new Conn();
     protected string _blogtitle, _replyinfo, _link;
     protected int _blogid, _replyblogid;

@@ -11,6 +11,7 @@ using System.Text.RegularExpressions;
 
 public partial class ascx_reply : System.Web.UI.UserControl
 {
+    protected Repeater Repeater1;
     private Conn conn1 = new Conn();
     protected int _replyid, _replyblogid;
     protected string _replyinfo, _replyuser, _replytime, _fenye;

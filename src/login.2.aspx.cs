@@ -8,6 +8,10 @@ using System.Web.UI.HtmlControls;
 
 public partial class login : System.Web.UI.Page
 {
+    protected HtmlInputText username;
+    protected HtmlInputPassword userpass;
+    protected HtmlInputText yan;
+    protected Label yanzenma;
     private Conn conn1 = new Conn();
     protected void Page_Load(object sender, EventArgs e)
     {

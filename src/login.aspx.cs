@@ -11,6 +11,10 @@ using System.Security.Cryptography;
 
 public partial class admin_login : System.Web.UI.Page
 {
+    protected HtmlInputText adminuser;
+    protected HtmlInputPassword adminpass;
+    protected HtmlInputText yan;
+    protected Label yanzenma;
     private Conn conn1 = new Conn();
     protected void Page_Load(object sender, EventArgs e)
     {

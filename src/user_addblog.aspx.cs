@@ -9,6 +9,10 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 public partial class user_user_addblog : System.Web.UI.Page
 {
+    protected HtmlInputText blogtitle;
+    protected HtmlSelect blogtypeid;
+    protected FredCK.FCKeditorV2.FCKeditor bloginfo;
+    protected Label message;
     Conn conn1 = new Conn();
     protected void Page_Load(object sender, EventArgs e)
     {

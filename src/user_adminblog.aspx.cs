@@ -8,6 +8,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 public partial class user_user_adminblog : System.Web.UI.Page
 {
+    protected Repeater Repeater1;
     Conn conn1 = new Conn();
     protected string _blogtitle;         //文章标题字符串
     protected string _blogtypename;      //文章类型字符串

@@ -10,6 +10,11 @@ using System.Web.UI.HtmlControls;
 
 public partial class user_user_editblog : System.Web.UI.Page
 {
+    protected HtmlInputText blogtitle;
+    protected HtmlSelect blogtypeid;
+    protected FredCK.FCKeditorV2.FCKeditor bloginfo;
+    protected Label message;
+    protected HtmlInputHidden blogupfile;
     Conn conn1 = new Conn();
     protected void Page_Load(object sender, EventArgs e)
     {

@@ -8,6 +8,11 @@ using System.Web.UI.HtmlControls;
 
 public partial class user_user_edituser : System.Web.UI.Page
 {
+    protected HtmlInputText username;
+    protected HtmlInputText useremail;
+    protected HtmlInputText usersite;
+    protected HtmlInputText userurl;
+    protected HtmlTextArea usershow;
     Conn conn1 = new Conn();
     protected void Page_Load(object sender, EventArgs e)
     {

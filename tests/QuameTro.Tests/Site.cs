@@ -1,0 +1,96 @@
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using Xunit;
+
+namespace QuameTro.Tests;
+
+// A copy of web/ served by run.sh on free ports, with its own database file; stopped by process id.
+public class Site : IDisposable
+{
+    public readonly string Dir, Url, Db;
+    public readonly int DbPort = FreePort();
+    readonly string tmp = Directory.CreateTempSubdirectory("quametro").FullName;
+    readonly Process run;
+
+    public Site(bool install)
+    {
+        string root = AppContext.BaseDirectory;
+        while (!File.Exists(Path.Combine(root, "run.sh"))) root = Path.GetDirectoryName(root);
+        Dir = Path.Combine(tmp, "web");
+        Db = Path.Combine(tmp, "quametro.db");
+        Process.Start("cp", new[] { "-r", Path.Combine(root, "web"), Dir }).WaitForExit();
+        int http = FreePort();
+        Url = "http://127.0.0.1:" + http + "/";
+        var start = new ProcessStartInfo(Path.Combine(root, "run.sh")) { RedirectStandardOutput = true };
+        start.Environment["SITE_DIR"] = Dir;
+        start.Environment["HTTP_PORT"] = http.ToString();
+        start.Environment["FASTCGI_PORT"] = FreePort().ToString();
+        start.Environment["SQLSERVER_PORT"] = DbPort.ToString();
+        start.Environment["SQLSERVER_DATA"] = Db;
+        run = Process.Start(start);
+        var b = new Browser(Url);
+        for (int i = 0; i < 120 && !b.Get("message.aspx").Contains("form1"); i++) Thread.Sleep(500);
+        if (install) Install(b, "127.0.0.1," + DbPort);
+    }
+
+    // Fills install.aspx as the site owner would.
+    public static string Install(Browser b, string server)
+    {
+        b.Get("install.aspx");
+        return b.Post(new() { ["local_ip"] = server, ["local_name"] = "quametro", ["local_user"] = "sa", ["local_pass"] = "sa", ["name"] = "admin", ["pass"] = "admin888" }, "Submit1");
+    }
+
+    public Browser Browser() => new Browser(Url);
+
+    // A member registered through reguser.aspx and logged in through login.aspx.
+    public Browser Member(string name)
+    {
+        var b = Browser();
+        b.Get("reguser.aspx");
+        b.Post(new() { ["username"] = name, ["userpass"] = "pw123", ["reuserpass"] = "pw123", ["useremail"] = name + "@example.com" }, "Submit1");
+        b.Login("login.aspx", new() { ["username"] = name, ["userpass"] = "pw123" });
+        return b;
+    }
+
+    // The administrator made by the install, logged in through admin/login.aspx.
+    public Browser Admin()
+    {
+        var b = Browser();
+        b.Login("admin/login.aspx", new() { ["adminuser"] = "admin", ["adminpass"] = "admin888" });
+        return b;
+    }
+
+    // Runs a query on the stand-in's SQLite file with the sqlite3 shell.
+    public string Sql(string query)
+    {
+        var p = Process.Start(new ProcessStartInfo("sqlite3", new[] { Db, query }) { RedirectStandardOutput = true });
+        string s = p.StandardOutput.ReadToEnd();
+        p.WaitForExit();
+        return s.Trim();
+    }
+
+    public static int FreePort()
+    {
+        var l = new TcpListener(IPAddress.Loopback, 0);
+        l.Start();
+        int port = ((IPEndPoint)l.LocalEndpoint).Port;
+        l.Stop();
+        return port;
+    }
+
+    public void Dispose()
+    {
+        Process.Start("kill", run.Id.ToString()).WaitForExit();
+        run.WaitForExit(20000);
+        Directory.Delete(tmp, true);
+    }
+}
+
+public sealed class InstalledSite : Site
+{
+    public InstalledSite() : base(true) { }
+}
+
+[CollectionDefinition("site")]
+public class SiteCollection : ICollectionFixture<InstalledSite> { }
