@@ -40,6 +40,7 @@ public partial class admin_login : System.Web.UI.Page
         {
             Jscript.Alert("验证码不对请填写正确！");
             Jscript.Url("" + Request.Url.AbsoluteUri + "");
+            return;
         }
         //验证是否管理系统用户
         conn1.ConnOpen();
