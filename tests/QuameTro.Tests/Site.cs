@@ -30,7 +30,8 @@ public class Site : IDisposable
         start.Environment["SQLSERVER_DATA"] = Db;
         run = Process.Start(start);
         var b = new Browser(Url);
-        for (int i = 0; i < 120 && !b.Get("message.aspx").Contains("form1"); i++) Thread.Sleep(500);
+        for (int i = 0; i < 240; i++, Thread.Sleep(500))
+            try { if (b.Get("message.aspx").Contains("form1")) break; } catch (HttpRequestException) { }
         if (install) Install(b, "127.0.0.1," + DbPort);
     }
 
