@@ -22,7 +22,7 @@ trap stop EXIT INT TERM
 mkdir -p "$(dirname "$SQLSERVER_DATA")"
 mono "$here/stubs/sqlserver/bin/sqlserver.exe" --port "$SQLSERVER_PORT" --data "$SQLSERVER_DATA" &
 pids+=($!)
-MONO_IOMAP=all fastcgi-mono-server4 /applications=/:"$SITE_DIR" /socket=tcp:127.0.0.1:"$FASTCGI_PORT" &
+MONO_MANAGED_WATCHER=disabled MONO_IOMAP=all fastcgi-mono-server4 /applications=/:"$SITE_DIR" /socket=tcp:127.0.0.1:"$FASTCGI_PORT" &
 pids+=($!)
 
 user=""

@@ -1,5 +1,16 @@
 <%@ Application Language="C#" %>
 <script runat="server">
+    // Mono restarts the application the moment Web.config changes and aborts the request that wrote it
+    // (install.aspx, admin/admin_editconfig.aspx); run.sh turns Mono's file watchers off, and the restart
+    // happens here instead, two seconds after the request that changed Web.config.
+    static DateTime configtime = System.IO.File.GetLastWriteTimeUtc(HttpRuntime.AppDomainAppPath + "Web.config");
+    static System.Threading.Timer restart;
+    void Application_EndRequest(object sender, EventArgs e)
+    {
+        if (restart == null && System.IO.File.GetLastWriteTimeUtc(HttpRuntime.AppDomainAppPath + "Web.config") != configtime)
+            restart = new System.Threading.Timer(delegate { HttpRuntime.UnloadAppDomain(); }, null, 2000, System.Threading.Timeout.Infinite);
+    }
+
     // default.htm, type_N.htm, info_N.htm → default.aspx, type.aspx?typeid=N, info.aspx?blogid=N (the query is kept)
     void Application_BeginRequest(object sender, EventArgs e)
     {

@@ -26,9 +26,10 @@ public class InstallTests
     [Fact]
     public void Install_against_a_server_that_does_not_answer_fails_and_stays()
     {
-        using var site = new Site(install: false);
+        int closed = Site.FreePort();
+        using var site = new Site(install: false, closed);
         var b = site.Browser();
-        Site.Install(b, "127.0.0.1," + Site.FreePort());
+        Site.Install(b, "127.0.0.1," + closed);
         Assert.Equal("安装数据库时失败！", b.Alert);
         Assert.Equal("install.aspx", b.Redirect);
         Assert.True(File.Exists(Path.Combine(site.Dir, "install.aspx")));

@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.CompilerServices;
 using Xunit;
 
 namespace QuameTro.Tests;
@@ -13,13 +14,15 @@ public class Site : IDisposable
     readonly string tmp = Directory.CreateTempSubdirectory("quametro").FullName;
     readonly Process run;
 
-    public Site(bool install)
+    // Web.config's Conn is pointed at this site's database stand-in, or at connPort where given.
+    public Site(bool install, int connPort = 0, [CallerFilePath] string source = "")
     {
-        string root = AppContext.BaseDirectory;
-        while (!File.Exists(Path.Combine(root, "run.sh"))) root = Path.GetDirectoryName(root);
+        string root = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(source), "../.."));
         Dir = Path.Combine(tmp, "web");
         Db = Path.Combine(tmp, "quametro.db");
         Process.Start("cp", new[] { "-r", Path.Combine(root, "web"), Dir }).WaitForExit();
+        string config = Path.Combine(Dir, "Web.config");
+        File.WriteAllText(config, File.ReadAllText(config).Replace("127.0.0.1,1433", "127.0.0.1," + (connPort > 0 ? connPort : DbPort)));
         int http = FreePort();
         Url = "http://127.0.0.1:" + http + "/";
         var start = new ProcessStartInfo(Path.Combine(root, "run.sh")) { RedirectStandardOutput = true };
