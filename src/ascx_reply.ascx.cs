@@ -19,6 +19,7 @@ public partial class ascx_reply : System.Web.UI.UserControl
     {
         if (!this.Page.IsPostBack)
         {
+            if (Request.QueryString["blogid"] == null) return; //info.aspx 已转向 message.aspx?mess=nourl
             int blogid = Convert.ToInt32(Clean.Encode(Request.QueryString["blogid"].ToString()));
             int page = 1;
             if (System.Web.HttpContext.Current.Request.QueryString["page"] != null)

@@ -32,10 +32,26 @@ public class Site : IDisposable
         start.Environment["SQLSERVER_PORT"] = DbPort.ToString();
         start.Environment["SQLSERVER_DATA"] = Db;
         run = Process.Start(start);
-        var b = new Browser(Url);
+        Answering();
+        if (install)
+        {
+            Install(Browser(), "127.0.0.1," + DbPort);
+            Restarted();
+        }
+    }
+
+    void Answering()
+    {
+        var b = Browser();
         for (int i = 0; i < 240; i++, Thread.Sleep(500))
             try { if (b.Get("message.aspx").Contains("form1")) break; } catch (HttpRequestException) { }
-        if (install) Install(b, "127.0.0.1," + DbPort);
+    }
+
+    // Waits out the restart that Global.asax makes two seconds after Web.config was written.
+    public void Restarted()
+    {
+        Thread.Sleep(3000);
+        Answering();
     }
 
     // Fills install.aspx as the site owner would.

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" Inherits="rss" ResponseEncoding="gb2312" %>
