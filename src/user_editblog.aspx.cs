@@ -29,12 +29,13 @@ public partial class user_user_editblog : System.Web.UI.Page
                 conn1.Select(blogtypeid, "select typeid,typename from types", "typename", "typeid");
                 int blogid = System.Convert.ToInt32(Clean.Encode(Request.QueryString["blogid"].ToString()));//读取默认
                 string username = Server.UrlDecode(Clean.Encode(Request.Cookies["username"].Value.ToString())).Replace("'", "''");
-                conn1.Xiandatadr("select blogtitle,blogtypeid,bloginfo from blogs where blogid=" + blogid + " and bloguser='" + username + "'");
+                conn1.Xiandatadr("select blogtitle,blogtypeid,bloginfo,blogupfile from blogs where blogid=" + blogid + " and bloguser='" + username + "'");
                 if (conn1.dr.Read())
                 {
                     blogtitle.Value = conn1.dr[0].ToString();  //文章标题
                     blogtypeid.Value = conn1.dr[1].ToString(); //文章类型id
                     bloginfo.Value = Clean.Decode(conn1.dr[2].ToString());//文章内容
+                    blogupfile.Value = conn1.dr[3].ToString(); //原有附件
                     conn1.dr.Close();
                     conn1.conn.Close();
                 }
