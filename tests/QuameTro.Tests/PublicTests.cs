@@ -182,18 +182,18 @@ public class PublicTests(InstalledSite site)
     }
 
     [Fact]
-    public void Rss_and_sitemap_are_xml_of_the_newest_posts()
+    public async Task Rss_and_sitemap_are_xml_of_the_newest_posts()
     {
         var (_, name, posts) = Category(1);
         Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
         var http = new HttpClient { BaseAddress = new Uri(site.Url) };
         var rss = new XmlDocument();
-        rss.Load(http.GetStreamAsync("rss.aspx").Result);
+        rss.Load(await http.GetStreamAsync("rss.aspx"));
         var items = rss.SelectNodes("/rss/channel/item").Cast<XmlNode>().ToList();
         Assert.InRange(items.Count, 1, 50);
         Assert.Equal(Title(name, 0), items.Single(i => i["link"].InnerText.EndsWith($"/info_{posts[0]}.htm"))["title"].InnerText);
         var map = new XmlDocument();
-        map.Load(http.GetStreamAsync("sitemap.aspx").Result);
+        map.Load(await http.GetStreamAsync("sitemap.aspx"));
         var urls = map.GetElementsByTagName("loc").Cast<XmlNode>().Select(n => n.InnerText).ToList();
         Assert.InRange(urls.Count, 2, 51);
         Assert.Contains(urls, u => u.EndsWith($"/info_{posts[0]}.htm"));
