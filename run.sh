@@ -37,7 +37,7 @@ http {
     include /etc/nginx/mime.types;
     access_log off;
     charset utf-8;
-    charset_types text/html;
+    charset_types text/plain;
     client_max_body_size 20m;
     client_body_temp_path $tmp/body;
     fastcgi_temp_path $tmp/fastcgi;
