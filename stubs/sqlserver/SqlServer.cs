@@ -98,7 +98,7 @@ class SqlServerStub
         {
             if (i < m.Length && m[i] != ';') continue;
             string st = sql.Substring(start, i - start);
-            if (Mask(st).Trim().Length > 0) list.Add(st);
+            if (m.Substring(start, i - start).Trim().Length > 0) list.Add(st);
             start = i + 1;
         }
         return list;

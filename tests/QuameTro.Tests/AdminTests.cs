@@ -8,15 +8,6 @@ public class AdminTests(InstalledSite site)
 {
     static readonly byte[] Jpg = new byte[1000];
 
-    // Adds a category on admin_addtype.aspx and returns its typeid as the post form offers it.
-    static string AddType(Browser b, string name)
-    {
-        b.Get("admin_addtype.aspx");
-        b.Post(new() { ["typename"] = name }, "Submit1");
-        b.Get("admin_addblog.aspx");
-        return Regex.Match(b.Html, "<option value=\"(\\d+)\">" + name + "</option>").Groups[1].Value;
-    }
-
     static string AddBlog(Browser b, string title, string type, params (string, string, byte[])[] files)
     {
         b.Get("admin_addblog.aspx");
@@ -87,7 +78,7 @@ public class AdminTests(InstalledSite site)
     public void Categories_are_added_edited_and_deleted_unless_they_hold_posts()
     {
         var b = site.Admin();
-        string full = AddType(b, "类甲"), empty = AddType(b, "类乙");
+        string full = Site.AddType(b, "类甲"), empty = Site.AddType(b, "类乙");
         AddBlog(b, "分类里的文章", full);
         b.Get("admin_addtype.aspx");
         string Row(string name) => Regex.Match(b.Html, "name=\"(Repeater1\\$ctl\\d+)\\$typename1\"[^>]*value=\"" + name + "\"").Groups[1].Value;
@@ -108,7 +99,7 @@ public class AdminTests(InstalledSite site)
     public void Add_post_stores_its_upload_by_month_and_refuses_bad_files()
     {
         var b = site.Admin();
-        string type = AddType(b, "附件类");
+        string type = Site.AddType(b, "附件类");
         AddBlog(b, "带附件", type, ("upfile1", "pic.jpg", Jpg));
         Assert.Equal("添加文章内容成功，点击确定继续！", b.Alert);
         Assert.Contains("enctype=\"multipart/form-data\"", b.Html);
@@ -129,7 +120,7 @@ public class AdminTests(InstalledSite site)
     public void Post_list_pages_by_30_and_deletes_posts_without_replies()
     {
         var b = site.Admin();
-        string type = AddType(b, "列表类");
+        string type = Site.AddType(b, "列表类");
         AddBlog(b, "要删的", type, ("upfile1", "a.zip", Jpg));
         for (int i = 0; i < 30; i++) AddBlog(b, "填充" + i, type);
         var (id, file) = Listed(b, "要删的", 2);
@@ -157,7 +148,7 @@ public class AdminTests(InstalledSite site)
     public void Edit_post_shows_its_values_saves_them_and_replaces_the_upload()
     {
         var b = site.Admin();
-        string type = AddType(b, "编辑类"), other = AddType(b, "编辑类二");
+        string type = Site.AddType(b, "编辑类"), other = Site.AddType(b, "编辑类二");
         AddBlog(b, "改前标题", type, ("upfile1", "old.gif", Jpg));
         var (id, old) = Listed(b, "改前标题");
         b.Get("admin_editblog.aspx?blogid=" + id);

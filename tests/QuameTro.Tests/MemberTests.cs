@@ -9,14 +9,12 @@ public class MemberTests(InstalledSite site)
     static string U() => Guid.NewGuid().ToString("N")[..8];
     static readonly byte[] Gif = "GIF89a"u8.ToArray();
 
-    // A category added through admin/admin_addtype.aspx; its typeid as the member's select shows it.
+    // A category added through admin/admin_addtype.aspx, with the member left on user_addblog.aspx.
     string Type(Browser m)
     {
-        string name = "t" + U();
-        var a = site.Admin();
-        a.Get("/admin/admin_addtype.aspx");
-        a.Post(new() { ["typename"] = name }, "Submit1");
-        return Regex.Match(m.Get("/user/user_addblog.aspx"), "<option value=\"(\\d+)\">" + name + "<").Groups[1].Value;
+        string id = Site.AddType(site.Admin(), "t" + U());
+        m.Get("/user/user_addblog.aspx");
+        return id;
     }
 
     // Posts through user_addblog.aspx; the new post's id from the member's list.

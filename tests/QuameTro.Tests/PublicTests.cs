@@ -33,9 +33,7 @@ public class PublicTests(InstalledSite site)
             author.Login("admin/login.aspx", new() { ["adminuser"] = au, ["adminpass"] = "pw" });
         }
         string name = "类" + Guid.NewGuid().ToString("N")[..6];
-        author.Get("/admin/admin_addtype.aspx");
-        author.Post(new() { ["typename"] = name }, "Submit1");
-        string id = Regex.Match(author.Get("/admin/admin_addblog.aspx"), "value=\"(\\d+)\">" + name + "<").Groups[1].Value;
+        string id = Site.AddType(author, name);
         for (int i = 0; i < n; i++, author.Get("/admin/admin_addblog.aspx"))
             author.Post(new() { ["blogtitle"] = Title(name, i), ["blogtypeid"] = id, ["bloginfo"] = Body(name) }, "Submit1", null, files);
         return (id, name, site.Sql("select blogid from blogs where blogtypeid=" + id + " order by blogid").Split('\n', StringSplitOptions.RemoveEmptyEntries).ToList());

@@ -2,6 +2,7 @@ using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace QuameTro.Tests;
@@ -79,6 +80,14 @@ public class Site : IDisposable
         var b = Browser();
         b.Login("admin/login.aspx", new() { ["adminuser"] = "admin", ["adminpass"] = "admin888" });
         return b;
+    }
+
+    // Adds a category through admin/admin_addtype.aspx; its typeid as the post form's select offers it.
+    public static string AddType(Browser admin, string name)
+    {
+        admin.Get("/admin/admin_addtype.aspx");
+        admin.Post(new() { ["typename"] = name }, "Submit1");
+        return Regex.Match(admin.Get("/admin/admin_addblog.aspx"), "<option value=\"(\\d+)\">" + name + "</option>").Groups[1].Value;
     }
 
     // Runs a query on the stand-in's SQLite file with the sqlite3 shell.
