@@ -22,7 +22,7 @@ public class Jscript
 	}
 	public static void Alert(string message)
 	{
-		string script = "<Script language='JavaScript'>alert('" + message + "');</Script>";
+		string script = "<Script language='JavaScript'>alert('" + HttpUtility.JavaScriptStringEncode(message) + "');</Script>";
 		System.Web.HttpContext.Current.Response.Write(script);
 	}
 	/// <summary>
@@ -31,7 +31,7 @@ public class Jscript
 	/// <param name="strurl">转向url</param>
 	public static void Url(string strurl)
 	{
-		string script = "<script language='javascript'>location.href='" + strurl + "';</script>";
+		string script = "<script language='javascript'>location.href='" + HttpUtility.JavaScriptStringEncode(strurl) + "';</script>";
 		System.Web.HttpContext.Current.Response.Write(script);
 	}
 }

@@ -66,8 +66,8 @@ public sealed class Browser
         return form;
     }
 
-    // Where Jscript.Url sends the browser, and what Jscript.Alert says.
-    public string Redirect => WebUtility.HtmlDecode(Regex.Match(Html, "location.href='([^']*)'").Groups[1].Value);
+    // Where Jscript.Url sends the browser (its JavaScript string read back), and what Jscript.Alert says.
+    public string Redirect => WebUtility.HtmlDecode(Regex.Unescape(Regex.Match(Html, "location.href='([^']*)'").Groups[1].Value));
     public string Alert => Regex.Match(Html, @"alert\([""']([^""']*)[""']\)").Groups[1].Value;
     public string Follow() => Get(Redirect);
 
