@@ -14,6 +14,7 @@ public partial class user_user_menu : System.Web.UI.UserControl
         if (Request.Cookies["username"] == null)   //cookies如果为空处理
         {
             Jscript.Url("../login.aspx");           //页面加载刷新
+            Response.End();   //回发也到此为止，页面的按钮事件不再执行
         }
         else
         {

@@ -13,6 +13,7 @@ public partial class admin_admin_menu : System.Web.UI.UserControl
         if (Request.Cookies["adminuser"] == null)
             {
               Jscript.Url("../message.aspx?mess=noroles");
+              Response.End();   //回发也到此为止，页面的按钮事件不再执行
             }
        
     }

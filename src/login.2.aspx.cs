@@ -36,12 +36,14 @@ public partial class login : System.Web.UI.Page
             conn1.dr.Close();
             conn1.conn.Close();
             HttpCookie cookie = new HttpCookie("username");
-            cookie.Value = Server.UrlEncode(username.ToString());
+            cookie.Value = HttpServerUtility.UrlTokenEncode(MachineKey.Protect(System.Text.Encoding.UTF8.GetBytes(Server.UrlEncode(username.ToString())), "username")); //签名，Global.asax验证后读回
             Response.Cookies.Add(cookie);
             Jscript.Url("user/user_default.aspx");
         }
         else
         {
+            conn1.dr.Close();
+            conn1.conn.Close();
             Jscript.Alert("用户名和密码不对，请重新输入！");
             Jscript.Url("" + Request.Url.AbsoluteUri + "");
         }

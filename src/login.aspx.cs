@@ -57,7 +57,7 @@ public partial class admin_login : System.Web.UI.Page
         {
             //保存用户到cookie
             HttpCookie cook = new HttpCookie("adminuser");
-            cook.Value = Server.UrlEncode(admins.ToString());
+            cook.Value = HttpServerUtility.UrlTokenEncode(MachineKey.Protect(System.Text.Encoding.UTF8.GetBytes(Server.UrlEncode(admins.ToString())), "adminuser")); //签名，Global.asax验证后读回
             Response.Cookies.Add(cook);
             //保存结束
             Jscript.Url("admin_default.aspx");

@@ -19,4 +19,17 @@
         string to = m.Groups[2].Success ? "~/type.aspx?typeid=" + m.Groups[2].Value : m.Groups[3].Success ? "~/info.aspx?blogid=" + m.Groups[3].Value : "~/default.aspx?";
         Context.RewritePath(to + (to.EndsWith("?") ? "" : "&") + Request.QueryString.ToString());
     }
+
+    // admin/login.aspx and login.aspx sign the name they keep in the adminuser and username cookies; a cookie that
+    // bears its own signature is read as that name, any other is dropped, so the pages' checks see no login
+    void Application_AuthenticateRequest(object sender, EventArgs e)
+    {
+        foreach (string name in new string[] { "adminuser", "username" })
+        {
+            HttpCookie cookie = Request.Cookies[name];
+            if (cookie == null) continue;
+            try { cookie.Value = System.Text.Encoding.UTF8.GetString(System.Web.Security.MachineKey.Unprotect(HttpServerUtility.UrlTokenDecode(cookie.Value), name)); }
+            catch { Request.Cookies.Remove(name); }
+        }
+    }
 </script>

@@ -37,19 +37,32 @@ public class AdminTests(InstalledSite site)
         Assert.Equal("验证码不对请填写正确！", b.Alert);
         Assert.Null(b.Cookie("adminuser"));
         b.Login("/admin/login.aspx", new() { ["adminuser"] = "admin", ["adminpass"] = "admin888" });
-        Assert.Equal("admin", b.Cookie("adminuser"));
         Assert.Equal("admin_default.aspx", b.Redirect);
+        Assert.NotEqual("admin", b.Cookie("adminuser"));   // signed, not the plain name
+        Assert.DoesNotContain("location.href", b.Follow());
     }
 
     [Fact]
-    public void Admin_pages_send_a_browser_without_the_admin_cookie_to_noroles()
+    public void Admin_pages_send_a_browser_without_a_signed_admin_cookie_to_noroles_and_ignore_its_posts()
     {
         var b = site.Browser();
+        var forged = site.Browser();
+        forged.Cookies.Add(new Uri(site.Url), new System.Net.Cookie("adminuser", "admin"));
+        var member = site.Member("admin");   // a member's signed cookie of the same name is no admin's
+        member.Cookies.Add(new Uri(site.Url), new System.Net.Cookie("adminuser", member.Cookie("username")));
         foreach (var page in new[] { "admin_default.aspx", "default.aspx", "admin_addtype.aspx", "admin_addblog.aspx", "admin_adminblog.aspx", "admin_editblog.aspx?blogid=1" })
-        {
-            b.Get("/admin/" + page);
-            Assert.Contains("location.href='../message.aspx?mess=noroles'", b.Html);
-        }
+            foreach (var x in new[] { b, forged, member })
+            {
+                x.Get("/admin/" + page);
+                Assert.Contains("location.href='../message.aspx?mess=noroles'", x.Html);
+            }
+        string file = Path.Combine(site.Dir, "txt/gg/gg.txt"), old = File.ReadAllText(file);
+        var a = site.Admin();
+        a.Get("admin_addgg.aspx");
+        (b.Html, b.Page) = (a.Html, a.Page);   // the notice form, posted without the cookie
+        b.Post(new() { ["TextArea1"] = "没登录" }, "Submit1");
+        Assert.Equal("../message.aspx?mess=noroles", b.Redirect);
+        Assert.Equal(old, File.ReadAllText(file));
     }
 
     [Fact]

@@ -22,7 +22,7 @@ public class AdminToolsTests(InstalledSite site)
         var other = site.Browser();
         other.Login("admin/login.aspx", new() { ["adminuser"] = "boss2", ["adminpass"] = "pw2024" });
         Assert.Equal("admin_default.aspx", other.Redirect);
-        Assert.Equal("boss2", other.Cookie("adminuser"));
+        Assert.DoesNotContain("location.href", other.Follow());
 
         a.Post(new() { ["ListBox1"] = id }, "Submit2");
         Assert.DoesNotContain(">boss2<", a.Follow());

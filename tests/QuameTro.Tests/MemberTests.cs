@@ -39,16 +39,27 @@ public class MemberTests(InstalledSite site)
     static string Del(Browser m) => Regex.Match(m.Html, @"Repeater1\$ctl\d+\$del").Value;
 
     [Fact]
-    public void Member_pages_without_the_username_cookie_send_to_login()
+    public void Member_pages_without_a_signed_username_cookie_send_to_login_and_ignore_its_posts()
     {
-        var b = site.Browser();
-        foreach (string p in new[] { "user_default.aspx", "user_addblog.aspx", "user_adminblog.aspx", "user_editblog.aspx?blogid=1" })
+        string name = "sig" + U();
+        var m = site.Member(name);
+        var forged = site.Browser();
+        forged.Cookies.Add(new Uri(site.Url), new System.Net.Cookie("username", name));
+        foreach (var b in new[] { site.Browser(), forged })
         {
-            b.Get("/user/" + p);
-            Assert.Equal("../login.aspx", b.Redirect);
+            foreach (string p in new[] { "user_default.aspx", "user_addblog.aspx", "user_adminblog.aspx", "user_editblog.aspx?blogid=1" })
+            {
+                b.Get("/user/" + p);
+                Assert.Equal("../login.aspx", b.Redirect);
+            }
+            b.Get("/user/user_edituser.aspx");   // its own code sends to noroles first, its menu to login after
+            Assert.Equal("../message.aspx?mess=noroles", b.Redirect);
         }
-        b.Get("/user/user_edituser.aspx");   // its own code sends to noroles first, its menu to login after
-        Assert.Equal("../message.aspx?mess=noroles", b.Redirect);
+        string type = Type(m);   // leaves m on user_addblog.aspx
+        (forged.Html, forged.Page) = (m.Html, m.Page);   // the member's form, posted after the cookie is gone
+        forged.Post(new() { ["blogtitle"] = "x", ["blogtypeid"] = type, ["bloginfo"] = "b" }, "Submit1");
+        Assert.Equal("../login.aspx", forged.Redirect);
+        Assert.Equal("0", site.Sql("select count(*) from blogs where bloguser='" + name + "'"));
     }
 
     [Fact]
@@ -96,10 +107,11 @@ public class MemberTests(InstalledSite site)
     [Fact]
     public void My_posts_lists_own_posts_30_a_page_and_deletes_a_post_with_its_files()
     {
-        var m = site.Member("mine" + U());
+        string name = "mine" + U();
+        var m = site.Member(name);
         string type = Type(m), other = "o" + U();
         Add(site.Member("other" + U()), type, other);
-        site.Sql("insert into blogs (blogtitle,blogtypeid,bloginfo,bloguser,blogor) select 'old'||value," + type + ",'b','" + m.Cookie("username") + "',1 from generate_series(1,30)");
+        site.Sql("insert into blogs (blogtitle,blogtypeid,bloginfo,bloguser,blogor) select 'old'||value," + type + ",'b','" + name + "',1 from generate_series(1,30)");
         string id = Add(m, type, "d" + U(), ("upfile1", "a.zip", Gif), ("upfile2", "b.png", Gif));
         Assert.Equal(30, Regex.Matches(m.Html, "user_editblog.aspx\\?blogid=").Count);
         Assert.DoesNotContain(other, m.Html);

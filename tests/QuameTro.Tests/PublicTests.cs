@@ -162,11 +162,15 @@ public class PublicTests(InstalledSite site)
         foreach (var (pass, code, alert) in new[] { ("pw123", "0", "验证码不对请填写正确！"), ("wrong", null, "用户名和密码不对，请重新输入！"), ("pw123", null, "") })
         {
             var b = site.Browser();
-            b.Login("login.aspx", new() { ["username"] = name, ["userpass"] = pass }, code);
+            b.Login("login.aspx?from=O'Brien", new() { ["username"] = name, ["userpass"] = pass }, code);   // back to this address, quote and all
             Assert.Equal(alert, b.Alert);
-            Assert.Equal(alert == "" ? name : null, b.Cookie("username"));
             Assert.Equal(alert == "" ? "user/user_default.aspx" : b.Page.AbsoluteUri, b.Redirect);
+            Assert.Equal(alert == "", b.Cookie("username") != null);
         }
+        var m = site.Browser();
+        m.Login("login.aspx", new() { ["username"] = name, ["userpass"] = "pw123" });
+        Assert.NotEqual(name, m.Cookie("username"));   // signed, not the plain name
+        Assert.Contains(name, m.Get("user/user_default.aspx"));
     }
 
     [Fact]
