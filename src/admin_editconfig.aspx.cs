@@ -43,12 +43,12 @@ public partial class admin_admin_editconfig : System.Web.UI.Page
         XmlDocument xds = new XmlDocument();
         xds.XmlResolver = null;
         xds.Load(strpath);
-        XmlNodeList nodeList = xds.DocumentElement.ChildNodes;
+        XmlNodeList nodeList = xds.DocumentElement.SelectNodes("*"); //只取元素，注释等节点不是XmlElement
         foreach (XmlElement xe in nodeList)
         {
             if (xe.Name.ToLower() == "connectionstrings")
             {
-                XmlNodeList appNode = xe.ChildNodes;
+                XmlNodeList appNode = xe.SelectNodes("add"); //只取add，clear等没有name
                 if (appNode.Count > 0)
                 {
                     foreach (XmlElement tipElement in appNode)

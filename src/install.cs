@@ -42,12 +42,12 @@ public class install : System.Web.UI.Page
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
             doc.Load(filr);
-            XmlNodeList a = doc.DocumentElement.ChildNodes;
+            XmlNodeList a = doc.DocumentElement.SelectNodes("*"); //只取元素，注释等节点不是XmlElement
             foreach (System.Xml.XmlElement el in a)
             {
                 if (el.Name.ToLower() == "connectionstrings")
                 {
-                    XmlNodeList c = el.ChildNodes;
+                    XmlNodeList c = el.SelectNodes("add"); //只取add，clear等没有name
                     if (c.Count > 0)
                     {
                         foreach (System.Xml.XmlElement subel in c)
@@ -69,7 +69,7 @@ public class install : System.Web.UI.Page
             string username = Clean.Encode(this.name.Value);
             string userpass = FormsAuthentication.HashPasswordForStoringInConfigFile("" + Clean.Encode(this.pass.Value).ToString() + "", "md5");
 
-            string adminsql = mayisql.Value.ToString();//绑定数据库分割线
+            string adminsql = System.IO.File.ReadAllText(Server.MapPath("quametro.sql"), System.Text.Encoding.Default);//数据库文件，不用客户端回传的隐藏域
             string linksql = "insert into admins (adminuser,adminpass,adminroles) values ('" + username + "','" + userpass + "','3');insert into sums (sumuser,sumblog,sumreply,sumip) values ('0','0','0','0')";//执行语句
 
             conn1.Cmd(adminsql);

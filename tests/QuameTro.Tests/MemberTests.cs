@@ -164,6 +164,10 @@ public class MemberTests(InstalledSite site)
     [Fact]
     public void Settings_page_shows_web_config_and_saves_it_back_for_the_site_to_use()
     {
+        string config = Path.Combine(site.Dir, "Web.config");   // an owner's note in the file does not stop the save
+        var time = File.GetLastWriteTimeUtc(config);   // kept, so that Global.asax does not restart for it
+        File.WriteAllText(config, File.ReadAllText(config).Replace("<connectionStrings>", "<connectionStrings>\n    <!-- 站点设置 -->"));
+        File.SetLastWriteTimeUtc(config, time);
         var a = site.Admin();
         a.Get("/admin/admin_editconfig.aspx");
         var old = new[] { "website", "cleanword", "uptype", "upsize", "pagecount", "yanblog" }.ToDictionary(f => f, f => a.Fields()[f]);
@@ -172,7 +176,7 @@ public class MemberTests(InstalledSite site)
         try
         {
             Config(new() { ["website"] = name, ["upsize"] = "1" });
-            Assert.Contains("<add name=\"website\" connectionString=\"" + name + "\" />", File.ReadAllText(Path.Combine(site.Dir, "Web.config")));
+            Assert.Contains("<add name=\"website\" connectionString=\"" + name + "\" />", File.ReadAllText(config));
             Assert.Contains("管理登录---" + name + "_Powered", site.Browser().Get("/admin/login.aspx"));
             var m = site.Member("cfg" + U());
             m.Post(new() { ["blogtitle"] = "big", ["blogtypeid"] = Type(m), ["bloginfo"] = "b" }, "Submit1", null, ("upfile1", "big.zip", new byte[2048]));

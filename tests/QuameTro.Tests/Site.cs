@@ -55,11 +55,11 @@ public class Site : IDisposable
         Answering();
     }
 
-    // Fills install.aspx as the site owner would.
-    public static string Install(Browser b, string server)
+    // Fills install.aspx as the site owner would (a mayisql given replaces the page's hidden field).
+    public static string Install(Browser b, string server, string mayisql = null)
     {
         b.Get("install.aspx");
-        return b.Post(new() { ["local_ip"] = server, ["local_name"] = "quametro", ["local_user"] = "sa", ["local_pass"] = "sa", ["name"] = "admin", ["pass"] = "admin888" }, "Submit1");
+        return b.Post(new() { ["local_ip"] = server, ["local_name"] = "quametro", ["local_user"] = "sa", ["local_pass"] = "sa", ["name"] = "admin", ["pass"] = "admin888", ["mayisql"] = mayisql ?? b.Fields()["mayisql"] }, "Submit1");
     }
 
     public Browser Browser() => new Browser(Url);
