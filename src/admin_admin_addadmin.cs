@@ -54,9 +54,12 @@ public partial class admin_admin_addadmin : System.Web.UI.Page
     //删除管理员
     protected void Submit2_ServerClick(object sender, EventArgs e)
     {
-        int adminid = Convert.ToInt32(ListBox1.SelectedValue.ToString());
-        //调用方法执行SQL
-        conn1.Cmd("delete from admins where adminid=" + adminid + "");
+        if (ListBox1.SelectedValue != "") //没有选中则不删除
+        {
+            int adminid = Convert.ToInt32(ListBox1.SelectedValue.ToString());
+            //调用方法执行SQL
+            conn1.Cmd("delete from admins where adminid=" + adminid + "");
+        }
         Jscript.Url("" + Request.Url.AbsoluteUri + "");
     }
 }

@@ -65,13 +65,13 @@ public partial class admin_admin_addblog : System.Web.UI.Page
                 //取得客户端上传的文件全路径
                 string clientFileUrl = Request.Files[i].FileName;
                 //取得文件后缀名
-                string fileExt = clientFileUrl.Substring(clientFileUrl.LastIndexOf("."));
+                string fileExt = System.IO.Path.GetExtension(clientFileUrl);
                 //实例化随机数
                 System.Random ran = new Random();
                 //从当前时间生成文件名，相当于把时间作为文件名，再加上第几个文件，再加上随机数
                 string saveFile = System.DateTime.Now.ToString("yyyyMMddHHmmss") + ran.Next(1, 200).ToString();
                 //从webconfig配置文件里面取得允许上传的文件扩展名，再从Indexof看是否有文件，大于或等于0则表示有或类型正确
-                if (arrFilter.IndexOf(fileExt.ToString()) < 0)
+                if (fileExt == "" || arrFilter.IndexOf(fileExt.ToString()) < 0)
                 {
                     message.Text = "<Script language='JavaScript'>alert('上传的文件格式只能是" + arrFilter + "!');</Script>";
                     return;

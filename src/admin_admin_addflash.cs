@@ -63,12 +63,12 @@ public partial class admin_admin_addflash : System.Web.UI.Page
     protected void Submit2_ServerClick(object sender, EventArgs e)
     {
         string uppath = File1.PostedFile.FileName;
-        string fileName = uppath.Substring(uppath.LastIndexOf("\\") + 1);
-        string lastname = fileName.Substring(fileName.LastIndexOf("."));
+        string fileName = uppath.Substring(uppath.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
+        string lastname = System.IO.Path.GetExtension(fileName);
         //取web.config的串接字符
         string arrFilter = "" + System.Configuration.ConfigurationManager.ConnectionStrings["uptype"].ConnectionString.ToString() + "";
         //判断是否格式正确
-        if (arrFilter.IndexOf(lastname.ToString()) < 0)
+        if (lastname == "" || arrFilter.IndexOf(lastname.ToString()) < 0)
         {
             Jscript.Alert("上传的格式只能是 " + System.Configuration.ConfigurationManager.ConnectionStrings["uptype"].ConnectionString.ToString() + " !");
             Jscript.Url("" + Request.Url.AbsoluteUri + "");
@@ -84,7 +84,10 @@ public partial class admin_admin_addflash : System.Web.UI.Page
     //删除图片按钮
     protected void Submit3_ServerClick(object sender, EventArgs e)
     {
-        System.IO.File.Delete("" + ListBox1.SelectedValue + "");
+        if (ListBox1.SelectedValue != "") //没有选中则不删除
+        {
+            System.IO.File.Delete("" + ListBox1.SelectedValue + "");
+        }
         Jscript.Url("" + Request.Url.AbsoluteUri + "");
     }
 }

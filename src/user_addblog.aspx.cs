@@ -49,10 +49,10 @@ public partial class user_user_addblog : System.Web.UI.Page
                     System.IO.Directory.CreateDirectory(HttpContext.Current.Server.MapPath("" + uppath + "" + DateTime.Now.Year.ToString() + "/" + DateTime.Now.Month.ToString() + "")); //存在文件后面ASP.NET自动生成文件夹
                 }
                 string filename = Request.Files[i].FileName;
-                string filetype = filename.Substring(filename.LastIndexOf("."));//后缀
+                string filetype = System.IO.Path.GetExtension(filename);//后缀，没有点时为空
                 Random rd = new Random(); //产生随机数方法
                 string uploadname = DateTime.Now.ToString("yyyyMMddHHmmss") + rd.Next(1, 200).ToString(); //当前年月日
-                if (uptype.IndexOf(filetype.ToString()) < 0)  //如果新文件名的后缀在uptype中不存在，返回一个<0的数
+                if (filetype == "" || uptype.IndexOf(filetype.ToString()) < 0)  //如果没有后缀，或新文件名的后缀在uptype中不存在，返回一个<0的数
                 {
                     this.message.Text = "<Script language='JavaScript'>alert('上传的文件格式只能是" + uptype + "!');</Script>";
                     return;

@@ -168,6 +168,9 @@ public class AdminTests(InstalledSite site)
         var f = b.Fields();
         Assert.Contains("enctype=\"multipart/form-data\"", b.Html);
         Assert.Equal(("改前标题", type, "<p>正文改前标题</p>", old), (f["blogtitle"], f["blogtypeid"], f["bloginfo"], f["blogupfile"]));
+        b.Post(new() { ["blogtitle"] = "无点" }, "Submit1", null, ("upfile1", "README", Jpg));
+        Assert.Equal("上传的文件格式只能是.jpg|.gif|.png|.rar|.zip!", b.Alert);
+        b.Get("admin_editblog.aspx?blogid=" + id);
         b.Post(new() { ["blogtitle"] = "改后标题", ["blogtypeid"] = other, ["bloginfo"] = "新正文" }, "Submit1", null, ("upfile1", "new.png", new byte[] { 1, 2 }));
         Assert.Equal("修改文章内容成功，点击确定继续！", b.Alert);
         Assert.Equal("admin_adminblog.aspx", b.Redirect);

@@ -57,11 +57,21 @@ public class AdminToolsTests(InstalledSite site)
         Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(dir, "note7.png")));
         string path = Regex.Match(a.Follow(), "<option value=\"([^\"]*/note7\\.png)\"").Groups[1].Value;
         Assert.EndsWith("txt/gg/images/note7.png", path);
+        a.Post(new(), "Submit2", null, ("File1", "pics/note8.png", new byte[] { 4 }));   // the client's folder is left out
+        Assert.Equal(new byte[] { 4 }, File.ReadAllBytes(Path.Combine(dir, "note8.png")));
+        File.Delete(Path.Combine(dir, "note8.png"));
+        a.Follow();
 
         a.Post(new(), "Submit2", null, ("File1", "evil7.aspx", new byte[] { 1 }));
         Assert.Equal("上传的格式只能是 .jpg|.gif|.png|.rar|.zip !", a.Alert);
         Assert.False(File.Exists(Path.Combine(dir, "evil7.aspx")));
+        a.Follow();
+        a.Post(new(), "Submit2", null, ("File1", "README", new byte[] { 1 }));
+        Assert.Equal("上传的格式只能是 .jpg|.gif|.png|.rar|.zip !", a.Alert);
 
+        a.Follow();
+        a.Post(new() { ["ListBox1"] = null }, "Submit3");   // nothing selected
+        Assert.Equal(a.Page.AbsoluteUri, a.Redirect);
         a.Follow();
         a.Post(new() { ["ListBox1"] = path }, "Submit3");
         Assert.False(File.Exists(Path.Combine(dir, "note7.png")));
@@ -86,12 +96,18 @@ public class AdminToolsTests(InstalledSite site)
         }
         finally { File.WriteAllText(file, old); }
         a.Get(page);
-        a.Post(new(), "Submit2", null, ("File1", "own8.zip", new byte[] { 8 }));
+        a.Post(new(), "Submit2", null, ("File1", "up/own8.zip", new byte[] { 8 }));   // the client's folder is left out
         Assert.True(File.Exists(Path.Combine(site.Dir, folder, "own8.zip")));
         string path = Regex.Match(a.Follow(), "<option value=\"([^\"]*/own8\\.zip)\"").Groups[1].Value;
         Assert.EndsWith(folder + "/own8.zip", path);
         a.Post(new() { ["ListBox1"] = path }, "Submit3");
         Assert.False(File.Exists(Path.Combine(site.Dir, folder, "own8.zip")));
+        a.Follow();
+        a.Post(new(), "Submit2", null, ("File1", "README", new byte[] { 8 }));
+        Assert.StartsWith("上传的格式只能是", a.Alert);
+        a.Follow();
+        a.Post(new() { ["ListBox1"] = null }, "Submit3");
+        Assert.Equal(a.Page.AbsoluteUri, a.Redirect);
     }
 
     [Fact]

@@ -20,12 +20,12 @@ public sealed class Browser
 
     public string Get(string url) => Send(new HttpRequestMessage(HttpMethod.Get, new Uri(Page, url)));
 
-    // Posts the current page's form: its fields as shown, then the values given, then the button pressed
+    // Posts the current page's form: its fields as shown, then the values given (null leaves a field out), then the button pressed
     // (or, for a LinkButton, its name as __EVENTTARGET); files make it a multipart post.
     public string Post(Dictionary<string, string> values, string button = null, string target = null, params (string name, string file, byte[] data)[] files)
     {
         var form = Fields();
-        foreach (var v in values) form[v.Key] = v.Value;
+        foreach (var v in values) if (v.Value == null) form.Remove(v.Key); else form[v.Key] = v.Value;
         if (button != null) form[button] = "submit";
         if (target != null) form["__EVENTTARGET"] = target;
         string action = WebUtility.HtmlDecode(Regex.Match(Html, "<form[^>]*action=\"([^\"]*)\"").Groups[1].Value);
