@@ -378,6 +378,20 @@ public class Conn
 	{
 		Cmd("update sums set sumip=sumip+1 where sumid=1");
 	}
+	/// <summary>
+	/// 会员自己的文章的附件，不是他的文章返回null
+	/// </summary>
+	public string blogupfile(int blogid, string bloguser)
+	{
+		ConnOpen();
+		comm = new SqlCommand("select blogupfile from blogs where blogid=@blogid and bloguser=@bloguser", conn);
+		comm.Parameters.AddWithValue("@blogid", blogid);
+		comm.Parameters.AddWithValue("@bloguser", bloguser);
+		conn.Open();
+		object upfile = comm.ExecuteScalar();
+		conn.Close();
+		return upfile == null ? null : upfile.ToString();
+	}
 	public bool url(string strurl)
 	{
 		ConnOpen();

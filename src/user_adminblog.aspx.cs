@@ -162,6 +162,13 @@ public partial class user_user_adminblog : System.Web.UI.Page
 
             //删除主题附件
             HtmlInputHidden imgblog = ((HtmlInputHidden)e.Item.FindControl("blogupfile"));   //删除主题附件
+            string upfile = conn1.blogupfile(delblogid, Server.UrlDecode(Clean.Encode(Request.Cookies["username"].Value.ToString())));
+            if (upfile == null)   //只能删除自己的文章
+            {
+                Jscript.Url("../message.aspx?mess=nourl");
+                return;
+            }
+            imgblog.Value = upfile;   //附件以数据库为准
             if (imgblog.Value == "")   //如果附件隐藏域返回值为空
             {
                 //不删除

@@ -50,6 +50,14 @@ public partial class user_user_editblog : System.Web.UI.Page
     }
     protected void Submit1_ServerClick(object sender, EventArgs e)
     {
+        //只能修改自己的文章，原有附件以数据库为准
+        string upfile = conn1.blogupfile(System.Convert.ToInt32(Clean.Encode(Request.QueryString["blogid"].ToString())), Server.UrlDecode(Clean.Encode(Request.Cookies["username"].Value.ToString())));
+        if (upfile == null)
+        {
+            Jscript.Url("../message.aspx?mess=nourl");
+            return;
+        }
+        blogupfile.Value = upfile;
         //文章上传文件处理开始
         string upflileurl = "";
         string uppath = "~/upfile/";     //上传目录，这里是项目运行根目录的upfile文件夹下；存放目录上传目录，必须先存在；如果不存在，没下面的处理自动创建目录

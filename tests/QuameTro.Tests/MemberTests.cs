@@ -134,9 +134,15 @@ public class MemberTests(InstalledSite site)
         var x = site.Member("x" + U());
         x.Get("/user/user_editblog.aspx?blogid=" + id);   // another member's post
         Assert.Equal("../message.aspx?mess=nourl", x.Redirect);
+        x.Post(new() { ["blogtitle"] = "x's", ["blogtypeid"] = type, ["bloginfo"] = "x" }, "Submit1");
+        Assert.Equal("../message.aspx?mess=nourl", x.Redirect);
+        Assert.Equal(title, site.Sql("select blogtitle from blogs where blogid=" + id));
         string oldfile = Path.Combine(site.Dir, "upfile", site.Sql("select blogupfile from blogs where blogid=" + id));
         m.Get("/user/user_editblog.aspx?blogid=" + id);
         Assert.Equal(new[] { title, type, "body " + title }, new[] { "blogtitle", "blogtypeid", "bloginfo" }.Select(f => m.Fields()[f]));
+        m.Post(new(), "Submit1", null, ("upfile1", "README", Gif));
+        Assert.Equal("上传的文件格式只能是.jpg|.gif|.png|.rar|.zip!", m.Alert);
+        m.Get("/user/user_editblog.aspx?blogid=" + id);
         m.Post(new() { ["blogtitle"] = title + "x", ["blogtypeid"] = type2, ["bloginfo"] = "<b>new</b>" }, "Submit1", null, ("upfile1", "n.jpg", Gif));
         Assert.Equal("user_adminblog.aspx", m.Redirect);
         var row = site.Sql("select blogtitle||'|'||blogtypeid||'|'||bloginfo||'|'||blogupfile from blogs where blogid=" + id).Split('|');
