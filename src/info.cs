@@ -80,7 +80,7 @@ public class info : System.Web.UI.Page
                     conn1.dr.Close();
                     conn1.conn.Close();
                     //搜索引擎(有些字符串有需要通配)
-                    if (System.Text.RegularExpressions.Regex.Replace(Clean.Decode(_bloginfo), "<[^>]*>", "").Length > 150)
+                    if (System.Text.RegularExpressions.Regex.Replace(Clean.Decode(_bloginfo), "<[^>]*>", "").Replace("\r\n", "").Length > 150)
                     {
                         _description = System.Text.RegularExpressions.Regex.Replace(Clean.Decode(_bloginfo), "<[^>]*>", "").Replace("\r\n", "").Substring(0, 150) + "...";
                     }
@@ -91,6 +91,8 @@ public class info : System.Web.UI.Page
                 }
                 else
                 {
+                    conn1.dr.Close();
+                    conn1.conn.Close();
                     Jscript.Url("message.aspx?mess=noid");
                 }
             }

@@ -16,7 +16,7 @@ public class Img
     {
         if (filename != "")
         {
-            string type = filename.Substring(filename.LastIndexOf("."));
+            string type = System.IO.Path.GetExtension(filename);
             switch (type)
             {
                 case ".rar":
@@ -55,7 +55,7 @@ public class Img
     {
         if (filename != "")
         {
-            string type = filename.Substring(filename.LastIndexOf("."));
+            string type = System.IO.Path.GetExtension(filename);
             var typeDict = new Dictionary<string, int>(6) {
             { ".rar", 0 },
             { ".zip", 1 },

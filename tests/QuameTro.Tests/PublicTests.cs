@@ -84,6 +84,9 @@ public class PublicTests(InstalledSite site)
         Assert.Contains($"<li><a href=\"info_{posts[0]}.htm\">", html.Split("最新日志")[1]);
         Assert.Contains("热度：0", html);
         Assert.Contains("热度：1", b.Get($"info_{posts[0]}.htm"));
+        // an attachment named without a dot, and a body just over 150 characters only with its line breaks
+        site.Sql($"update blogs set blogupfile='2026/1/readme', bloginfo=substr(hex(zeroblob(70)),1,140)||replace(hex(zeroblob(10)),'00',char(13,10)) where blogid={posts[0]}");
+        Assert.Contains($"<meta name=\"description\" content=\"{new string('0', 140)}\"", b.Get($"info_{posts[0]}.htm"));
         b.Get("info_999999.htm");
         Assert.Equal("message.aspx?mess=noid", b.Redirect);
         b.Get("info.aspx");
