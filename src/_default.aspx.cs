@@ -24,7 +24,7 @@ public partial class _default : System.Web.UI.Page
             {
                 try
                 {
-                    page = Convert.ToInt32(HttpContext.Current.Request.QueryString["page"]);
+                    page = Math.Max(1, Convert.ToInt32(HttpContext.Current.Request.QueryString["page"]));
                 }
                 catch
                 {

@@ -55,6 +55,7 @@ public partial class admin_admin_backup : System.Web.UI.Page
         }
         catch
         {
+            conn1.conn.Close();
             //备份失败
             Response.Write("<script>alert(\"备份失败!\");</script>");
             Jscript.Url("" + Request.Url.AbsoluteUri + "");

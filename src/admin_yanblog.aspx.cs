@@ -33,7 +33,7 @@ public partial class admin_admin_yanblog : System.Web.UI.Page
                 {
                     try
                     {
-                        blogpage = Convert.ToInt32(HttpContext.Current.Request.QueryString["page"]);
+                        blogpage = Math.Max(1, Convert.ToInt32(HttpContext.Current.Request.QueryString["page"]));
                     }
                     catch
                     {

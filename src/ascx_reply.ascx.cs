@@ -26,7 +26,7 @@ public partial class ascx_reply : System.Web.UI.UserControl
             {
                 try
                 {
-                    page = Convert.ToInt32(HttpContext.Current.Request.QueryString["page"]);
+                    page = Math.Max(1, Convert.ToInt32(HttpContext.Current.Request.QueryString["page"]));
                 }
                 catch
                 {

@@ -46,6 +46,8 @@ public class reguser : System.Web.UI.Page
             }
             else
             {
+                conn1.dr.Close();
+                conn1.conn.Close();
                 conn1.Cmd("insert into users (username,userpass,useremail,usersite,userurl,usershow,userip) values ('" + rname + "','" + rpass + "','" + remail + "','" + rsite + "','" + rurl + "','" + rshow + "','" + rip + "');update sums set sumuser=sumuser+1 where sumid=1");
                 Jscript.Alert("会员：" + this.username.Value + " 注册成功，点击确定登录！");
                 Jscript.Url("login.aspx");

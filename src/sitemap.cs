@@ -36,7 +36,7 @@ public class sitemap : System.Web.UI.Page
         strrss.Append("<urlset xmlns='http://www.google.com/schemas/sitemap/0.84'>\r\n");
         strrss.Append("<url>\r\n");
         strrss.Append("<loc>http://" + Request.ServerVariables["SERVER_NAME"] + "</loc>\r\n");
-        strrss.Append("<lastmod>2007-9-01</lastmod>\r\n");
+        strrss.Append("<lastmod>2007-09-01</lastmod>\r\n");
         strrss.Append("<changefreq>always</changefreq>\r\n");
         strrss.Append("<priority>0.8</priority>\r\n");
         strrss.Append("</url>\r\n");
@@ -44,7 +44,7 @@ public class sitemap : System.Web.UI.Page
         {
             string artiid = Clean.Encode(dr["blogid"].ToString());
             DateTime time = Convert.ToDateTime(dr["blogtime"].ToString());
-            string timetext = time.ToShortDateString();
+            string timetext = time.ToString("yyyy-MM-dd");
             strrss.Append("<url>\r\n");
             strrss.Append("<loc>http://" + Request.ServerVariables["SERVER_NAME"] + "/info_" + artiid + ".htm</loc>\r\n");
             strrss.Append("<lastmod>" + timetext + "</lastmod>\r\n");

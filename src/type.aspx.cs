@@ -25,7 +25,7 @@ public partial class type : System.Web.UI.Page
             {
                 try
                 {
-                    page = Convert.ToInt32(HttpContext.Current.Request.QueryString["page"]);
+                    page = Math.Max(1, Convert.ToInt32(HttpContext.Current.Request.QueryString["page"]));
                 }
                 catch
                 {

@@ -53,7 +53,7 @@ public partial class user_user_adminblog : System.Web.UI.Page
                 {
                     try//如果非数字会跳到else
                     {
-                        intpagepage = System.Convert.ToInt32(System.Web.HttpContext.Current.Request.QueryString["page"]); //记录页数
+                        intpagepage = Math.Max(1, System.Convert.ToInt32(System.Web.HttpContext.Current.Request.QueryString["page"])); //记录页数，小于1时为1
                     }
                     catch
                     {

@@ -41,6 +41,8 @@ public partial class user_user_editblog : System.Web.UI.Page
                 }
                 else
                 {
+                    conn1.dr.Close();
+                    conn1.conn.Close();
                     Jscript.Url("../message.aspx?mess=nourl");
                     return;
                 }
