@@ -131,6 +131,9 @@ public class PublicTests(InstalledSite site)
         int replies = Counts(b.Get("default.htm"))[2];
         b.Get(link);
         Assert.Equal("message.aspx?mess=noroles", b.Redirect);
+        b.Cookies.Add(new Uri(site.Url), new System.Net.Cookie("adminuser", "admin"));   // a hand-made cookie is no login
+        b.Get(link);
+        Assert.Equal("message.aspx?mess=noroles", b.Redirect);
         Assert.Contains("待删", b.Get(info));
         var a = site.Admin();
         a.Get("/" + link);
