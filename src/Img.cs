@@ -5,7 +5,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using System.Collections.Generic;
 
 public class Img
 {
@@ -56,45 +55,29 @@ public class Img
         if (filename != "")
         {
             string type = System.IO.Path.GetExtension(filename);
-            var typeDict = new Dictionary<string, int>(6) {
-            { ".rar", 0 },
-            { ".zip", 1 },
-            { ".jpg", 2 },
-            { ".jpeg", 3 },
-            { ".gif", 4 },
-            { ".png", 5 }
-        };
-            int index;
-            if (typeDict.TryGetValue(type, out index))
+            switch (type)
             {
-                switch (index)
-                {
-                    case 0:
-                        strfiletype = "<img src='images/rar.gif' alt='压缩文件'>";
-                        break;
-                    case 1:
-                        strfiletype = "<img src='images/zip.gif' alt='压缩文件'>";
-                        break;
-                    case 2:
-                        strfiletype = "<img src='images/gif.gif' alt='图片'>";
-                        break;
-                    case 3:
-                        strfiletype = "<img src='images/gif.gif' alt='图片'>";
-                        break;
-                    case 4:
-                        strfiletype = "<img src='images/gif.gif' alt='图片'>";
-                        break;
-                    case 5:
-                        strfiletype = "<img src='images/gif.gif' alt='图片'>";
-                        break;
-                    default:
-                        strfiletype = "<img src='images/no.gif' alt='无附件'>";
-                        break;
-                }
-            }
-            else
-            {
-                strfiletype = "<img src='images/no.gif' alt='无附件'>";
+                case ".rar":
+                    strfiletype = "<img src='images/rar.gif' alt='压缩文件'>";
+                    break;
+                case ".zip":
+                    strfiletype = "<img src='images/zip.gif' alt='压缩文件'>";
+                    break;
+                case ".jpg":
+                    strfiletype = "<img src='images/gif.gif' alt='图片'>";
+                    break;
+                case ".jpeg":
+                    strfiletype = "<img src='images/gif.gif' alt='图片'>";
+                    break;
+                case ".gif":
+                    strfiletype = "<img src='images/gif.gif' alt='图片'>";
+                    break;
+                case ".png":
+                    strfiletype = "<img src='images/gif.gif' alt='图片'>";
+                    break;
+                default:
+                    strfiletype = "<img src='images/no.gif' alt='无附件'>";
+                    break;
             }
             return strfiletype;
         }

@@ -82,8 +82,7 @@ public partial class admin_admin_addtype : System.Web.UI.Page
             }
             else
             {
-                int typeid1 = Convert.ToInt32(e.CommandArgument.ToString());//删除
-                conn1.Cmd("delete from types where typeid=" + typeid1 + "");
+                conn1.Cmd("delete from types where typeid=" + typeId + "");//删除
                 Jscript.Url("" + Request.Url.AbsoluteUri + "");
             }
         }

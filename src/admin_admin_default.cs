@@ -32,9 +32,9 @@ public partial class admin_admin_default : System.Web.UI.Page
             else
             {
                 //对三个统计标签进行赋值
-                usersum.Text = "" + Convert.ToInt32(conn1.Count("select count(userid) from users")) + "";
-                blogsum.Text = "" + Convert.ToInt32(conn1.Count("select count(blogid) from blogs ")) + "";
-                replysum.Text = "" + Convert.ToInt32(conn1.Count("select count(replyid) from replys ")) + "";
+                usersum.Text = "" + conn1.Count("select count(userid) from users") + "";
+                blogsum.Text = "" + conn1.Count("select count(blogid) from blogs ") + "";
+                replysum.Text = "" + conn1.Count("select count(replyid) from replys ") + "";
                 //记录到数据库，用于仿射记录网址记录
                 string hostdomain = Request.Url.Host.ToString();
                 DateTime time = System.DateTime.Now;

@@ -49,7 +49,7 @@ public partial class user_user_adminblog : System.Web.UI.Page
                     intpagepost = intsum / intpagenum + 1;
                 }
                 int intpagepage;
-                if ((object)System.Web.HttpContext.Current.Request.QueryString["page"] != null)
+                if (System.Web.HttpContext.Current.Request.QueryString["page"] != null)
                 {
                     try//如果非数字会跳到else
                     {
