@@ -63,11 +63,11 @@ public partial class admin_admin_addgg : System.Web.UI.Page
     {
         string uppath = File1.PostedFile.FileName;
         string fileName = uppath.Substring(uppath.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
-        string lastname = System.IO.Path.GetExtension(fileName);
+        string fileExt = System.IO.Path.GetExtension(fileName);
         //取web.config的串接字符
         string arrFilter = "" + System.Configuration.ConfigurationManager.ConnectionStrings["uptype"].ConnectionString.ToString() + "";
         //判断是否格式正确
-        if (lastname == "" || arrFilter.IndexOf(lastname.ToString()) < 0)
+        if (fileExt == "" || arrFilter.IndexOf(fileExt.ToString()) < 0)
         {
             Jscript.Alert("上传的格式只能是 " + System.Configuration.ConfigurationManager.ConnectionStrings["uptype"].ConnectionString.ToString() + " !");
             Jscript.Url("" + Request.Url.AbsoluteUri + "");

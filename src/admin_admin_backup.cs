@@ -32,9 +32,9 @@ public partial class admin_admin_backup : System.Web.UI.Page
         //取得备份的数据文件名称
         DateTime time = System.DateTime.Now;
         string dt = time.ToString("yyyyMMddHHmmss");
-        string mime_type = Server.MapPath("../") + "App_Data/" + dt + ".bak";
+        string path = Server.MapPath("../") + "App_Data/" + dt + ".bak";
         //编码从文本传过来的值
-        string idd = Clean.Encode(sql_name.Value).ToString();
+        string dbname = Clean.Encode(sql_name.Value).ToString();
         //调用try方法捕获错误
         try
         {
@@ -44,8 +44,8 @@ public partial class admin_admin_backup : System.Web.UI.Page
             string cmdText = "backup database @sql_name to disk =@path";
             //调用方法，执行SQL
             conn1.comm = new System.Data.SqlClient.SqlCommand(cmdText, conn1.conn);
-            conn1.comm.Parameters.Add("@sql_name", SqlDbType.VarChar).Value = idd;
-            conn1.comm.Parameters.Add("@path", SqlDbType.VarChar).Value = mime_type;
+            conn1.comm.Parameters.Add("@sql_name", SqlDbType.VarChar).Value = dbname;
+            conn1.comm.Parameters.Add("@path", SqlDbType.VarChar).Value = path;
             conn1.conn.Open();
             conn1.comm.ExecuteNonQuery();
             conn1.conn.Close();

@@ -74,26 +74,26 @@ public partial class admin_admin_adminblog : System.Web.UI.Page
     {
         if (e.Item.ItemType == ListItemType.Item || e.Item.ItemType == ListItemType.AlternatingItem)
         {
-            DataRowView user = (DataRowView)e.Item.DataItem;
+            DataRowView drv = (DataRowView)e.Item.DataItem;
             HtmlInputHidden blogupfile = (HtmlInputHidden)e.Item.FindControl("blogupfile");
             LinkButton del = (LinkButton)e.Item.FindControl("del");
             del.Attributes.Add("onclick", "return confirm('你确定要此删除文章吗，同时删除此上传附件和回复，此操作不可恢复？');");
-            if (user != null)
+            if (drv != null)
             {
-                _blogid = Convert.ToInt32(user["blogid"].ToString());
-                if (user["blogtitle"].ToString().Length > 15)
+                _blogid = Convert.ToInt32(drv["blogid"].ToString());
+                if (drv["blogtitle"].ToString().Length > 15)
                 {
-                    _blogtitle = user["blogtitle"].ToString().Substring(0, 15) + "...";
+                    _blogtitle = drv["blogtitle"].ToString().Substring(0, 15) + "...";
                 }
                 else
                 {
-                    _blogtitle = user["blogtitle"].ToString();
+                    _blogtitle = drv["blogtitle"].ToString();
                 }
-                _blogtypename = user["typename"].ToString();
-                _blogtypeid = Convert.ToInt32(user["blogtypeid"].ToString());
-                _bloguser = user["bloguser"].ToString();
-                blogupfile.Value = user["blogupfile"].ToString();
-                if (user["blogupfile"].ToString() != "")
+                _blogtypename = drv["typename"].ToString();
+                _blogtypeid = Convert.ToInt32(drv["blogtypeid"].ToString());
+                _bloguser = drv["bloguser"].ToString();
+                blogupfile.Value = drv["blogupfile"].ToString();
+                if (drv["blogupfile"].ToString() != "")
                 {
                     _bloguptype = "<img src='../images/gif.gif' alt='有上传附件'/>";
                 }
@@ -101,10 +101,10 @@ public partial class admin_admin_adminblog : System.Web.UI.Page
                 {
                     _bloguptype = "<img src='../images/no.gif' alt='无上传附件'/>";
                 }
-                _bloghot = Convert.ToInt32(user["bloghot"].ToString());
-                _blogreplysum = Convert.ToInt32(user["blogreplysum"].ToString());
-                _blogtime = Convert.ToDateTime(user["blogtime"].ToString()).ToShortDateString();
-                if (user["blogor"].ToString() == "0")
+                _bloghot = Convert.ToInt32(drv["bloghot"].ToString());
+                _blogreplysum = Convert.ToInt32(drv["blogreplysum"].ToString());
+                _blogtime = Convert.ToDateTime(drv["blogtime"].ToString()).ToShortDateString();
+                if (drv["blogor"].ToString() == "0")
                 {
                     _blogor = "<span style='color:#ff6600'>验证</span>";
                 }
@@ -147,11 +147,11 @@ public partial class admin_admin_adminblog : System.Web.UI.Page
                 {
                     //字符串分解，保存所有的附件目录
                     string userfiles = blogupfile.Value.ToString();
-                    string[] tpslistarray;
-                    tpslistarray = userfiles.Split('|');
-                    foreach (string tempFilesRearry in tpslistarray)
+                    string[] theFiles;
+                    theFiles = userfiles.Split('|');
+                    foreach (string fileName in theFiles)
                     {
-                        DeleteUpfile(tempFilesRearry); //只删upfile目录里的文件
+                        DeleteUpfile(fileName); //只删upfile目录里的文件
                     }
                 }
                 conn1.Cmd("delete from blogs where blogid=" + logId + ";delete from replys where replyblogid=" + logId + ";update sums set sumblog=sumblog-1 where sumid=1");

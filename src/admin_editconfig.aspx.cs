@@ -48,31 +48,31 @@ public partial class admin_admin_editconfig : System.Web.UI.Page
         {
             if (xe.Name.ToLower() == "connectionstrings")
             {
-                XmlNodeList appNode = xe.SelectNodes("add"); //只取add，clear等没有name
-                if (appNode.Count > 0)
+                XmlNodeList addNodes = xe.SelectNodes("add"); //只取add，clear等没有name
+                if (addNodes.Count > 0)
                 {
-                    foreach (XmlElement tipElement in appNode)
+                    foreach (XmlElement addElement in addNodes)
                     {
-                        string n = tipElement.Attributes["name"].InnerXml;
+                        string n = addElement.Attributes["name"].InnerXml;
                         switch (n)
                         {
                             case "website":
-                                tipElement.Attributes["connectionString"].Value = website.Value;
+                                addElement.Attributes["connectionString"].Value = website.Value;
                                 break;
                             case "cleanword":
-                                tipElement.Attributes["connectionString"].Value = cleanword.Value;
+                                addElement.Attributes["connectionString"].Value = cleanword.Value;
                                 break;
                             case "uptype":
-                                tipElement.Attributes["connectionString"].Value = uptype.Value;
+                                addElement.Attributes["connectionString"].Value = uptype.Value;
                                 break;
                             case "upsize":
-                                tipElement.Attributes["connectionString"].Value = upsize.Value;
+                                addElement.Attributes["connectionString"].Value = upsize.Value;
                                 break;
                             case "pagecount":
-                                tipElement.Attributes["connectionString"].Value = pagecount.Value;
+                                addElement.Attributes["connectionString"].Value = pagecount.Value;
                                 break;
                             case "yanblog":
-                                tipElement.Attributes["connectionString"].Value = yanblog.Value;
+                                addElement.Attributes["connectionString"].Value = yanblog.Value;
                                 break;
                             default:
                                 break;

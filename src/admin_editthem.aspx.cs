@@ -53,9 +53,9 @@ public partial class admin_admin_editthem : System.Web.UI.Page
         //web 目录里
         //heade.txt
         string shead = Server.MapPath("~/App_Themes/default/head.txt");
-        StreamWriter shears = new StreamWriter(shead, false, System.Text.Encoding.Default);
-        shears.Write(TextArea1.Value);
-        shears.Close();
+        StreamWriter sheads = new StreamWriter(shead, false, System.Text.Encoding.Default);
+        sheads.Write(TextArea1.Value);
+        sheads.Close();
         //foot.txt
         string sfoot = Server.MapPath("~/App_Themes/default/foot.txt");
         StreamWriter sfoots = new StreamWriter(sfoot, false, System.Text.Encoding.Default);

@@ -76,22 +76,22 @@ public partial class admin_admin_yanblog : System.Web.UI.Page
     {
         if (e.Item.ItemType == ListItemType.Item || e.Item.ItemType == ListItemType.AlternatingItem)
         {
-            DataRowView user = (DataRowView)e.Item.DataItem;
-            if (user != null)
+            DataRowView drv = (DataRowView)e.Item.DataItem;
+            if (drv != null)
             {
-                _blogid = Convert.ToInt32(user["blogid"].ToString());
-                if (user["blogtitle"].ToString().Length > 15)
+                _blogid = Convert.ToInt32(drv["blogid"].ToString());
+                if (drv["blogtitle"].ToString().Length > 15)
                 {
-                    _blogtitle = user["blogtitle"].ToString().Substring(0, 15) + "...";
+                    _blogtitle = drv["blogtitle"].ToString().Substring(0, 15) + "...";
                 }
                 else
                 {
-                    _blogtitle = user["blogtitle"].ToString();
+                    _blogtitle = drv["blogtitle"].ToString();
                 }
-                _blogtypename = user["typename"].ToString();
-                _blogtypeid = Convert.ToInt32(user["blogtypeid"].ToString());
-                _bloguser = user["bloguser"].ToString();
-                if (user["blogupfile"].ToString() != "")
+                _blogtypename = drv["typename"].ToString();
+                _blogtypeid = Convert.ToInt32(drv["blogtypeid"].ToString());
+                _bloguser = drv["bloguser"].ToString();
+                if (drv["blogupfile"].ToString() != "")
                 {
                     _bloguptype = "<img src='../images/gif.gif' alt='有上传附件'/>";
                 }
@@ -99,10 +99,10 @@ public partial class admin_admin_yanblog : System.Web.UI.Page
                 {
                     _bloguptype = "<img src='../images/no.gif' alt='无上传附件'/>";
                 }
-                _bloghot = Convert.ToInt32(user["bloghot"].ToString());
-                _blogreplysum = Convert.ToInt32(user["blogreplysum"].ToString());
-                _blogtime = Convert.ToDateTime(user["blogtime"].ToString()).ToShortDateString();
-                if (user["blogor"].ToString() == "0")
+                _bloghot = Convert.ToInt32(drv["bloghot"].ToString());
+                _blogreplysum = Convert.ToInt32(drv["blogreplysum"].ToString());
+                _blogtime = Convert.ToDateTime(drv["blogtime"].ToString()).ToShortDateString();
+                if (drv["blogor"].ToString() == "0")
                 {
                     _blogor = "<span style='color:#ff6600'>验证</span>";
                 }

@@ -65,9 +65,9 @@ public class info : System.Web.UI.Page
                     if (conn1.dr[4].ToString() != "")
                     {
                         string[] fname = conn1.dr[4].ToString().Split('|');
-                        foreach (string namess in fname)
+                        foreach (string name in fname)
                         {
-                            _blogupfile = _blogupfile + img1.upfiletype(namess, _blogupfile);
+                            _blogupfile = _blogupfile + img1.upfiletype(name, _blogupfile);
                         }
                     }
                     else

@@ -38,25 +38,25 @@ public class install : System.Web.UI.Page
         try
         {
             //修改web.config字符串
-            string filr = Server.MapPath("Web.config");
+            string strpath = Server.MapPath("Web.config");
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
-            doc.Load(filr);
-            XmlNodeList a = doc.DocumentElement.SelectNodes("*"); //只取元素，注释等节点不是XmlElement
-            foreach (System.Xml.XmlElement el in a)
+            doc.Load(strpath);
+            XmlNodeList nodeList = doc.DocumentElement.SelectNodes("*"); //只取元素，注释等节点不是XmlElement
+            foreach (System.Xml.XmlElement el in nodeList)
             {
                 if (el.Name.ToLower() == "connectionstrings")
                 {
-                    XmlNodeList c = el.SelectNodes("add"); //只取add，clear等没有name
-                    if (c.Count > 0)
+                    XmlNodeList addNodes = el.SelectNodes("add"); //只取add，clear等没有name
+                    if (addNodes.Count > 0)
                     {
-                        foreach (System.Xml.XmlElement subel in c)
+                        foreach (System.Xml.XmlElement subel in addNodes)
                         {
                             switch (subel.Attributes["name"].InnerXml)
                             {
                                 case "Conn":
-                                    XmlAttribute Newo = subel.Attributes["connectionString"];
-                                    Newo.Value = "Server=" + this.local_ip.Value + ";Database=" + this.local_name.Value + ";User ID=" + this.local_user.Value + ";Password=" + this.local_pass.Value + "";
+                                    XmlAttribute connectionString = subel.Attributes["connectionString"];
+                                    connectionString.Value = "Server=" + this.local_ip.Value + ";Database=" + this.local_name.Value + ";User ID=" + this.local_user.Value + ";Password=" + this.local_pass.Value + "";
                                     break;
                             }
                         }
@@ -64,7 +64,7 @@ public class install : System.Web.UI.Page
                 }
             }
 
-            doc.Save(filr);
+            doc.Save(strpath);
             //执行注册语句
             string username = Clean.Encode(this.name.Value);
             string userpass = FormsAuthentication.HashPasswordForStoringInConfigFile("" + Clean.Encode(this.pass.Value).ToString() + "", "md5");

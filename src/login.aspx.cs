@@ -17,8 +17,8 @@ public partial class login : System.Web.UI.Page
     {
         if (!this.Page.IsPostBack)
         {
-            Random tmpreadom = new Random();
-            yanzenma.Text = tmpreadom.Next(1000, 9999).ToString();
+            Random random = new Random();
+            yanzenma.Text = random.Next(1000, 9999).ToString();
         }
     }
     protected void Submit1_ServerClick(object sender, EventArgs e)

@@ -16,13 +16,13 @@ public class sitemap : System.Web.UI.Page
         if (!Page.IsPostBack)
         {
             Response.ContentType = "text/xml";
-            Response.Write(GetRSS());
+            Response.Write(GetSitemap());
         }
     }
     private Conn conn1 = new Conn();
 
-    public string GetRSS()
-    {//输出RSS源代码
+    public string GetSitemap()
+    {//输出网站地图源代码
         conn1.ConnOpen();
         conn1.comm = new SqlCommand("select top 50 blogid,blogtime from blogs order by blogtime desc", conn1.conn);
         conn1.da = new SqlDataAdapter();

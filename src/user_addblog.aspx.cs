@@ -36,7 +36,7 @@ public partial class user_user_addblog : System.Web.UI.Page
             return;
         }
         #region 文章上传文件处理
-        string upflileurl = "";
+        string upfileurl = "";
         string uppath = "~/upfile/";     //上传目录，这里是项目运行根目录的upfile文件夹下；存放目录上传目录，必须先存在；如果不存在，没下面的处理自动创建目录
         string uptype = System.Configuration.ConfigurationManager.ConnectionStrings["uptype"].ConnectionString.ToString();   //后缀；配置文件中的项目
         int upsize = System.Convert.ToInt32(System.Configuration.ConfigurationManager.ConnectionStrings["upsize"].ConnectionString.ToString());   //大小；配置文件中的项目
@@ -65,7 +65,7 @@ public partial class user_user_addblog : System.Web.UI.Page
                 string filepath = "" + uppath + "" + DateTime.Now.Year.ToString() + "/" + DateTime.Now.Month.ToString() + "/" + uploadname.ToString() + i + filetype + ""; //ASP.NET目录结构，声明文件地址和名字
                 Request.Files[i].SaveAs(Server.MapPath("" + filepath + "")); //保存文件；位置在ASP.NET目录
                 //返回值
-                upflileurl = upflileurl + DateTime.Now.Year.ToString() + "/" + DateTime.Now.Month.ToString() + "/" + uploadname.ToString() + i + filetype + "|";//返回值
+                upfileurl = upfileurl + DateTime.Now.Year.ToString() + "/" + DateTime.Now.Month.ToString() + "/" + uploadname.ToString() + i + filetype + "|";//返回值
             }
         }
         #endregion 文章上传文件处理
@@ -75,13 +75,13 @@ public partial class user_user_addblog : System.Web.UI.Page
         string bloguser1 = Server.UrlDecode(Clean.Encode(Request.Cookies["username"].Value.ToString())).Replace("'", "''");
         int BlogOr = System.Convert.ToInt32(System.Configuration.ConfigurationManager.ConnectionStrings["yanblog"].ConnectionString.ToString());
         string sql;
-        if (upflileurl == "")
+        if (upfileurl == "")
         {
             sql = "insert into blogs (blogtitle,blogtypeid,bloginfo,bloguser,blogor) values ('" + blogtitle1 + "','" + blogtypeid1 + "','" + bloginfo1 + "','" + bloguser1 + "','" + BlogOr + "');update sums set sumblog=sumblog+1 where sumid=1";
         }
         else
         {
-            string condelname = upflileurl.Remove(upflileurl.Length - 1);     //删除最后一个“|”
+            string condelname = upfileurl.Remove(upfileurl.Length - 1);     //删除最后一个“|”
             sql = "insert into blogs (blogtitle,blogtypeid,bloginfo,blogupfile,bloguser,blogor) values ('" + blogtitle1 + "','" + blogtypeid1 + "','" + bloginfo1 + "','" + condelname + "','" + bloguser1 + "','" + BlogOr + "');update sums set sumblog=sumblog+1 where sumid=1";
         }
         conn1.Cmd(sql);

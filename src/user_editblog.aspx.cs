@@ -61,7 +61,7 @@ public partial class user_user_editblog : System.Web.UI.Page
         }
         blogupfile.Value = upfile;
         //文章上传文件处理开始
-        string upflileurl = "";
+        string upfileurl = "";
         string uppath = "~/upfile/";     //上传目录，这里是项目运行根目录的upfile文件夹下；存放目录上传目录，必须先存在；如果不存在，没下面的处理自动创建目录
         string uptype = System.Configuration.ConfigurationManager.ConnectionStrings["uptype"].ConnectionString.ToString();   //后缀；配置文件中的项目
         int upsize = System.Convert.ToInt32(System.Configuration.ConfigurationManager.ConnectionStrings["upsize"].ConnectionString.ToString());   //大小；配置文件中的项目
@@ -90,7 +90,7 @@ public partial class user_user_editblog : System.Web.UI.Page
                 string filepath = "" + uppath + "" + DateTime.Now.Year.ToString() + "/" + DateTime.Now.Month.ToString() + "/" + uploadname.ToString() + i + filetype + ""; //ASP.NET目录结构，声明文件地址和名字
                 Request.Files[i].SaveAs(Server.MapPath("" + filepath + "")); //保存文件；位置在ASP.NET目录
                 //返回值
-                upflileurl = upflileurl + DateTime.Now.Year.ToString() + "/" + DateTime.Now.Month.ToString() + "/" + uploadname.ToString() + i + filetype + "|";//返回值
+                upfileurl = upfileurl + DateTime.Now.Year.ToString() + "/" + DateTime.Now.Month.ToString() + "/" + uploadname.ToString() + i + filetype + "|";//返回值
             }
         }
         //文章上传文件处理结束
@@ -102,7 +102,7 @@ public partial class user_user_editblog : System.Web.UI.Page
         int BlogOr = System.Convert.ToInt32(System.Configuration.ConfigurationManager.ConnectionStrings["yanblog"].ConnectionString.ToString());
         //修改数据结束
         string sql;
-        if (upflileurl == "")         //如果返回值为空
+        if (upfileurl == "")         //如果返回值为空
         {
             string condelnamel = blogupfile.Value.Replace("'", "''");
             sql = "update blogs set blogtitle='" + blogtitle1 + "',blogtypeid='" + blogtypeid1 + "',bloginfo='" + bloginfo1 + "',blogupfile='" + condelnamel + "',blogor='" + BlogOr + "' where blogid=" + blogid1 + "";
@@ -125,7 +125,7 @@ public partial class user_user_editblog : System.Web.UI.Page
             }
             #endregion
             #region 执行数据库语句
-            string condelname = upflileurl.Remove(upflileurl.Length - 1);     //删除最后一个“|”
+            string condelname = upfileurl.Remove(upfileurl.Length - 1);     //删除最后一个“|”
             sql = "update blogs set blogtitle='" + blogtitle1 + "',blogtypeid='" + blogtypeid1 + "',bloginfo='" + bloginfo1 + "',blogupfile='" + condelname + "',blogor='" + BlogOr + "' where blogid=" + blogid1 + "";
             #endregion
         }
