@@ -469,7 +469,6 @@ public class Skin
 		sr.Close();
 		//换IP
 		DateTime dtn = System.DateTime.Now;
-		dtn = System.Convert.ToDateTime(dtn.ToString());
 		if (dtn.ToShortTimeString() == "00:00")
 		{
 			HttpCookie iccookie = new HttpCookie("ip");
