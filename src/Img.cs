@@ -11,6 +11,15 @@ public class Img
     public Img()
     {
     }
+    public static void DeleteUpfile(string name)//删除文章附件，只删upfile目录里的文件
+    {
+        string basedir = System.IO.Path.GetFullPath(HttpContext.Current.Server.MapPath("~/upfile/")).TrimEnd(System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar;
+        string fullpath = System.IO.Path.GetFullPath(HttpContext.Current.Server.MapPath("~/upfile/" + name + ""));
+        if (fullpath.StartsWith(basedir, StringComparison.OrdinalIgnoreCase))
+        {
+            System.IO.File.Delete(fullpath);
+        }
+    }
     public string upfiletype(string filename, string strfiletype)//文章附件
     {
         if (filename != "")

@@ -130,7 +130,7 @@ public partial class admin_admin_editblog : System.Web.UI.Page
                 string[] theFiles = theFile.Split('|');
                 foreach (string fileName in theFiles)
                 {
-                    DeleteUpfile(fileName); //只删upfile目录里的文件
+                    Img.DeleteUpfile(fileName); //只删upfile目录里的文件
                 }
             }
             string blogupfile2 = saveFileName.Remove(saveFileName.Length - 1);
@@ -141,15 +141,6 @@ public partial class admin_admin_editblog : System.Web.UI.Page
         Jscript.Alert("修改文章内容成功，点击确定继续！");
         Jscript.Url("admin_adminblog.aspx");
 
-    }
-    private void DeleteUpfile(string name)
-    {
-        string basedir = System.IO.Path.GetFullPath(Server.MapPath("../upfile/")).TrimEnd(System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar;
-        string fullpath = System.IO.Path.GetFullPath(Server.MapPath("../upfile/" + name + ""));
-        if (fullpath.StartsWith(basedir, StringComparison.OrdinalIgnoreCase))
-        {
-            System.IO.File.Delete(fullpath);
-        }
     }
     protected void Submit2_ServerClick(object sender, EventArgs e)
     {

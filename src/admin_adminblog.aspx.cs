@@ -116,15 +116,6 @@ public partial class admin_admin_adminblog : System.Web.UI.Page
             }
         }
     }
-    private void DeleteUpfile(string name)
-    {
-        string basedir = System.IO.Path.GetFullPath(Server.MapPath("../upfile/")).TrimEnd(System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar;
-        string fullpath = System.IO.Path.GetFullPath(Server.MapPath("../upfile/" + name + ""));
-        if (fullpath.StartsWith(basedir, StringComparison.OrdinalIgnoreCase))
-        {
-            System.IO.File.Delete(fullpath);
-        }
-    }
     protected void Repeater1_ItemCommand(object source, RepeaterCommandEventArgs e)
     {
         if (e.CommandName == "delcmd") //删除
@@ -151,7 +142,7 @@ public partial class admin_admin_adminblog : System.Web.UI.Page
                     theFiles = userfiles.Split('|');
                     foreach (string fileName in theFiles)
                     {
-                        DeleteUpfile(fileName); //只删upfile目录里的文件
+                        Img.DeleteUpfile(fileName); //只删upfile目录里的文件
                     }
                 }
                 conn1.Cmd("delete from blogs where blogid=" + logId + ";delete from replys where replyblogid=" + logId + ";update sums set sumblog=sumblog-1 where sumid=1");

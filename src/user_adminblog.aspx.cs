@@ -131,15 +131,6 @@ public partial class user_user_adminblog : System.Web.UI.Page
             }
         }
     }
-    private void DeleteUpfile(string name)
-    {
-        string basedir = System.IO.Path.GetFullPath(Server.MapPath("../upfile/")).TrimEnd(System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar;
-        string fullpath = System.IO.Path.GetFullPath(Server.MapPath("../upfile/" + name + ""));
-        if (fullpath.StartsWith(basedir, StringComparison.OrdinalIgnoreCase))
-        {
-            System.IO.File.Delete(fullpath);
-        }
-    }
     protected void Repeater1_ItemCommand(Object source, RepeaterCommandEventArgs e)
     {
         if (e.CommandName == "delcmd")
@@ -180,7 +171,7 @@ public partial class user_user_adminblog : System.Web.UI.Page
                 string[] fileblogupfile = fileblogup.Split('|');//截取附件名返回值
                 foreach (string filedelblogup in fileblogupfile)//声明截取后变量名，循环删除
                 {
-                    DeleteUpfile(filedelblogup);//Server.MapPath：存储，项目默认上传目录方法，相当于HttpContext.Current.Server.MapPath
+                    Img.DeleteUpfile(filedelblogup);//Server.MapPath：存储，项目默认上传目录方法，相当于HttpContext.Current.Server.MapPath
                 }
             }
             #endregion

@@ -120,7 +120,7 @@ public partial class user_user_editblog : System.Web.UI.Page
                 string[] fileblogupfile = blogupfile1.Split('|');       //截取回复附件名返回值；隐藏域存储的返回值，分隔符
                 foreach (string filedelblogup in fileblogupfile)
                 {
-                    DeleteUpfile(filedelblogup);   //Server.MapPath：存储；项目默认上传目录方法，相当于HttpContext.Current.Server.MapPath
+                    Img.DeleteUpfile(filedelblogup);   //Server.MapPath：存储；项目默认上传目录方法，相当于HttpContext.Current.Server.MapPath
                 }
             }
             #endregion
@@ -132,15 +132,6 @@ public partial class user_user_editblog : System.Web.UI.Page
         conn1.Cmd(sql);
         Jscript.Alert("修改文章内容成功，点击确定继续！");
         Jscript.Url("user_adminblog.aspx");
-    }
-    private void DeleteUpfile(string name)
-    {
-        string basedir = System.IO.Path.GetFullPath(Server.MapPath("../upfile/")).TrimEnd(System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar;
-        string fullpath = System.IO.Path.GetFullPath(Server.MapPath("../upfile/" + name + ""));
-        if (fullpath.StartsWith(basedir, StringComparison.OrdinalIgnoreCase))
-        {
-            System.IO.File.Delete(fullpath);
-        }
     }
     protected void Submit2_ServerClick(object sender, EventArgs e)
     {
